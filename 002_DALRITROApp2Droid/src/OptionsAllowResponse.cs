@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using Android.Icu.Text;
+using Android.Webkit;
+using Java.Util;
+
+namespace DALRITRO.App2.Droid
+{
+    public class OptionsAllowResponse
+    {
+        private static readonly SimpleDateFormat Formatter = new SimpleDateFormat("E, dd MMM yyyy kk:mm:ss", Locale.Us);
+
+        public static WebResourceResponse Build()
+        {
+            var tmpDate = new Java.Util.Date();
+            var strDate = Formatter.Format(tmpDate);
+
+            Dictionary<string, string> headers = new Dictionary<string, string>()
+            {
+                {
+                    "Connection", "close"
+                },
+                {
+                    "Content-Type", "text/plain"
+                },
+                {
+                    "Date", strDate + " GMT"
+                },
+                {
+                    "Access-Control-Allow-Origin", "www.dorsato.se"
+                },
+                {
+                    "Access-Control-Allow-Methods", "GET, POST, DELETE, PUT, OPTIONS"
+                },
+                {
+                    "Access-Control-Max-Age", "600"
+                },
+                {
+                    "Access-Control-Allow-Credentials", "true"
+                },
+                {
+                    "Access-Control-Allow-Headers", "accept, authorization, Content-Type"
+                },
+                {
+                     "Via", "1.1 vegur"
+                }
+            };
+
+            return new WebResourceResponse("text/plain", "UTF-8", 200, "OK", headers, null);
+        }
+    }
+}

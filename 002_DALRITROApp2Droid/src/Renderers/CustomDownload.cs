@@ -1,0 +1,93 @@
+using Android.App;
+using Android.Content;
+using Android.Net;
+using Android.OS;
+using Android.Support.Design.Widget;
+using Android.Webkit;
+using Java.Security.Acl;
+using Plugin.CurrentActivity;
+using DALRITRO.App2.Helpers;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DALRITRO.App2.Droid.Renderers
+{
+    public class CustomDownload : Java.Lang.Object, IDownloadListener
+    {
+        private readonly Android.App.Activity _currentActivity;
+        public CustomDownload()
+        {
+            _currentActivity = CrossCurrentActivity.Current.Activity;
+        }
+        public void OnDownloadStart(string url, string userAgent, string contentDisposition, string mimetype, long contentLength)
+        {
+            var view = _currentActivity.FindViewById(Android.Resource.Id.Content);
+
+            if (_currentActivity.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
+            {
+                Snackbar.Make(view, "Behöver tillåtelse att ladda ned", Snackbar.LengthIndefinite).SetAction("Tillåt", (v) =>
+                {
+                    _currentActivity.RequestPermissions(new string[] { Android.Manifest.Permission.WriteExternalStorage }, 0);
+                }).Show();
+            }
+
+            var downloadUri = Uri.Parse(url);
+            var request = new DownloadManager.Request(downloadUri);
+            //create a download request
+            request.SetMimeType(mimetype);
+
+            var cookies = CookieManager.Instance.GetCookie(Settings.AppUrl);
+            var dict = new Dictionary<string, string>();
+            if (!string.IsNullOrWhiteSpace(cookies))
+            {
+                dict = cookies.Split(';').ToDictionary(x => x.Split('=')[0], x => x.Split('=')[1]);
+            }
+
+            string myNewValue = "";
+            if (dict.ContainsKey(" .SCFORMSAUTH")) 
+            {
+                myNewValue = dict[" .SCFORMSAUTH"].ToString();
+            }
+
+            if (IsAppUrl(downloadUri))
+            {
+                request.AddRequestHeader ("cookie", " .SCFORMSAUTH=" + myNewValue ); 
+            }
+            request.AddRequestHeader("User-Agent", userAgent);
+
+            request.SetDescription("Laddar ned");
+            request.SetTitle(URLUtil.GuessFileName(url, contentDisposition, mimetype));
+            request.AllowScanningByMediaScanner();
+            request.SetNotificationVisibility(DownloadVisibility.VisibleNotifyCompleted);
+            request.SetDestinationInExternalPublicDir(Environment.DirectoryDownloads, URLUtil.GuessFileName(url, contentDisposition, mimetype));
+
+            //get download service and enqueue file
+            if (_currentActivity.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted)
+            {
+                var manager = (DownloadManager)Android.App.Application.Context.GetSystemService(Context.DownloadService);
+                try
+                {
+                    manager.Enqueue(request);
+                }
+                catch
+                {
+
+                }
+            }
+            else
+            {
+                Snackbar.Make(view, "Behörigheter för nedladdning nekade", 0).Show();
+            }
+        }
+
+        private static bool IsAppUrl(Uri target)
+        {
+            if (target == null || string.IsNullOrWhiteSpace(Settings.AppUrl))
+                return false;
+            var app = Uri.Parse(Settings.AppUrl);
+            return !string.IsNullOrEmpty(target.Host)
+                && string.Equals(target.Host, app.Host, System.StringComparison.OrdinalIgnoreCase)
+                && string.Equals(target.Scheme, app.Scheme, System.StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
