@@ -21,6 +21,9 @@ namespace DALRITRO.App2
             InitializeComponent();
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             Hybrid.Source = Helpers.Settings.AppUrl;
+            MessagingCenter.Subscribe<MainPage>(this, "ReloadPage", (sender) => Hybrid.Reload());
+            MessagingCenter.Subscribe<MenuDetail>(this, "ReloadPage", (sender) => Hybrid.Reload());
+            MessagingCenter.Subscribe<MenuDetail>(this, "Logout", (sender) => Hybrid.Reload());
 
             Hybrid.LoadFinished += async (sender, args) => {
 				Hybrid.Opacity = 1;

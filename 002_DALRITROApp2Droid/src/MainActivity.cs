@@ -48,6 +48,7 @@ namespace DALRITRO.App2.Droid
             base.OnCreate(bundle);
 
             global::Xamarin.Forms.Forms.Init(this, bundle);
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = this;
             LoadApplication(new App());
 
             Window.SetSoftInputMode(SoftInput.AdjustResize);
@@ -84,7 +85,7 @@ namespace DALRITRO.App2.Droid
         [Export("SavedAccount")]
         public string SavedAccount(string nothing)
         {
-            var user = TinyAccountManager.Abstraction.AccountManager.Current.Get("Dorsato").Result;
+            var user = TinyAccountManager.Abstraction.AccountManager.Current.Get("Elevcentralen").Result;
             var toast = "Coconut" + "";
             Android.Widget.Toast.MakeText(Android.App.Application.Context, toast, Android.Widget.ToastLength.Long).Show();
             return nothing;

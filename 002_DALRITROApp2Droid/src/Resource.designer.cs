@@ -6,7 +6,88 @@ namespace DALRITRO.App2.Droid {
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7f070065
+			public const int ic_content_copy = 2131165285;
+			
+			// aapt resource value: 0x7f070066
+			public const int ic_settings = 2131165286;
+			
+			// aapt resource value: 0x7f070067
+			public const int icon = 2131165287;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Id {
+			
+			// aapt resource value: 0x7f080056
+			public const int webView = 2131230806;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f0b0000
+			public const int Tabbar = 2131427328;
+			
+			// aapt resource value: 0x7f0b0001
+			public const int Toolbar = 2131427329;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class String {
+			
+			// aapt resource value: 0x7f0c0027
+			public const int app_id_title = 2131492903;
+			
+			// aapt resource value: 0x7f0c0028
+			public const int app_log_title = 2131492904;
+			
+			// aapt resource value: 0x7f0c0029
+			public const int app_version_title = 2131492905;
+			
+			static String() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private String() {
+			}
+		}
+		
 		public partial class Styleable {
+			
+			// Filled by the static constructor below.
+			public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMenuView, ActionMode, ActivityChooserView, AlertDialog,
+				AnimatedStateListDrawableCompat, AnimatedStateListDrawableItem, AnimatedStateListDrawableTransition, AppBarLayout,
+				AppBarLayoutStates, AppBarLayout_Layout, AppCompatImageView, AppCompatSeekBar, AppCompatTextHelper, AppCompatTextView,
+				AppCompatTheme, BottomAppBar, BottomNavigationView, BottomSheetBehavior_Layout, ButtonBarLayout, CardView,
+				Chip, ChipGroup, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout, ColorStateListItem, CompoundButton,
+				CoordinatorLayout, CoordinatorLayout_Layout, DesignTheme, DrawerArrowToggle, FloatingActionButton, FloatingActionButton_Behavior_Layout,
+				FlowLayout, FontFamily, FontFamilyFont, ForegroundLinearLayout, GradientColor, GradientColorItem, ItemsViewRendererTheme,
+				LinearLayoutCompat, LinearLayoutCompat_Layout, ListPopupWindow, MaterialButton, MaterialCardView, MaterialComponentsTheme,
+				MediaRouteButton, MenuGroup, MenuItem, MenuView, NavigationView, PopupWindow, PopupWindowBackgroundState,
+				RecycleListView, RecyclerView, ScrimInsetsFrameLayout, ScrollingViewBehavior_Layout, SearchView, Snackbar,
+				SnackbarLayout, Spinner, StateListDrawable, StateListDrawableItem, SwitchCompat, TabItem, TabLayout, TextAppearance,
+				TextInputLayout, ThemeEnforcement, Toolbar, View, ViewBackgroundHelper, ViewStubCompat;
 			
 			static Styleable() {
 				ActionBar = new int[] { 2130903089, 2130903090, 2130903091, 2130903186, 2130903187, 2130903188, 2130903189, 2130903190, 2130903191, 2130903205, 2130903210, 2130903211, 2130903222, 2130903265, 2130903270, 2130903275, 2130903276, 2130903278, 2130903288, 2130903298, 2130903333, 2130903358, 2130903375, 2130903379, 2130903380, 2130903426, 2130903429, 2130903498, 2130903508 };

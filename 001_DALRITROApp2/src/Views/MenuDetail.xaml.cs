@@ -54,11 +54,11 @@ namespace DALRITRO.App2.Views
 
         private void DeleteMe_Clicked(object sender, EventArgs e)
         {
-            var exists = AsyncHelpers.RunSync(() => AccountManager.Current.Exists("Dorsato"));
+            var exists = AsyncHelpers.RunSync(() => AccountManager.Current.Exists("Elevcentralen"));
 
             if (exists)
             {
-                AsyncHelpers.RunSync(() => AccountManager.Current.Remove("Dorsato"));
+                AsyncHelpers.RunSync(() => AccountManager.Current.Remove("Elevcentralen"));
             }
 
             DependencyService.Get<IClearCookies>().ClearAllCookies();

@@ -1,0 +1,7 @@
+namespace DALRITRO.App2.Services
+{
+    public interface IClearCookies
+    {
+        void ClearAllCookies();
+    }
+}
