@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 using static DALRITRO.App2.Tests.Launcher;
 
@@ -26,7 +25,7 @@ namespace DALRITRO.App2.Tests
             Assert.Contains("[webview] load " + AppUrl, output);
             Assert.Contains("[webview] run javascript: function Native(action, data){JsBridge.call(", output);
             Assert.Contains("function NativeFunc(action, data, callback){", output);
-            var appId = Regex.Match(output, "Create new appId: (\\S+)").Groups[1].Value.Replace("-", "");
+            var appId = NewAppId(output);
             Assert.Contains("Existing appId: " + appId, _launcher.Start());
         }
 
@@ -54,7 +53,7 @@ namespace DALRITRO.App2.Tests
             var output = _launcher.Start(SetAnna, GetAccount, "js {\"a\":\"getAppId\",\"d\":null,\"c\":1}");
 
             Assert.Contains(Anna, output);
-            var appId = Regex.Match(output, "Create new appId: (\\S+)").Groups[1].Value.Replace("-", "");
+            var appId = NewAppId(output);
             Assert.Contains("[webview] run javascript: NativeFuncs[1](\"" + appId + "\");", output);
             Assert.Contains(Anna, _launcher.Start(GetAccount));
         }

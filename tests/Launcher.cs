@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DALRITRO.App2.Tests
@@ -18,6 +19,12 @@ namespace DALRITRO.App2.Tests
         public const string AppUrl = "https://www.studentportal.example/?app=1";
 
         public readonly string DataFolder = Directory.CreateTempSubdirectory("app2-").FullName;
+
+        /// <summary>
+        /// The id a first start printed as it made it, as Settings.AppId holds it (without hyphens).
+        /// </summary>
+        public static string NewAppId(string output) =>
+            Regex.Match(output, "Create new appId: (\\S+)").Groups[1].Value.Replace("-", "");
 
         public string Start(params string[] events)
         {

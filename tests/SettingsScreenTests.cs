@@ -1,5 +1,5 @@
-using System.Text.RegularExpressions;
 using Xunit;
+using static DALRITRO.App2.Tests.Launcher;
 
 namespace DALRITRO.App2.Tests
 {
@@ -10,7 +10,7 @@ namespace DALRITRO.App2.Tests
         {
             var output = new Launcher().Start("start SettingsActivity", "preference app_id_key", "choose 0");
 
-            var appId = Regex.Match(output, "Create new appId: (\\S+)").Groups[1].Value.Replace("-", "");
+            var appId = NewAppId(output);
             Assert.Contains("[screen] AppID: " + appId + " | Versionsnummer: 1.0 | Problemrapport: ", output);
             Assert.Contains("[dialog] AppID | 0: Kopiera till urklipp (drawable/ic_content_copy)", output);
             Assert.Contains("[clipboard] app_id: " + appId, output);
