@@ -131,10 +131,11 @@ namespace Android
             var words = line.Split(' ', 2);
             var argument = words.Length > 1 ? words[1] : "";
             var activity = Activities.Last();
-            var webView = activity.Views.OfType<WebView>().LastOrDefault();
+            // The page goes on loading and calling the app while another activity is in front.
+            var webView = Activities.SelectMany(a => a.Views.OfType<WebView>()).LastOrDefault();
             if (webView == null && PageEvents.Contains(words[0]))
             {
-                Show("device", "no web page in front for: " + line);
+                Show("device", "no web page for: " + line);
                 return;
             }
             switch (words[0])
@@ -173,7 +174,10 @@ namespace Android
                     webView.WebChromeClient.OnGeolocationPermissionsShowPrompt(argument, new GeolocationCallback());
                     break;
                 case "result":
-                    DeliverResult(argument.Split(' '));
+                    if (PendingResult == null)
+                        Show("device", "no activity waiting for a result for: " + line);
+                    else
+                        DeliverResult(argument.Split(' '));
                     break;
                 case "grant":
                     Granted.Add(argument);
@@ -182,7 +186,10 @@ namespace Android
                 case "choose":
                     var dialog = Dialog;
                     Dialog = null;
-                    dialog.Choose(argument);
+                    if (dialog == null)
+                        Show("device", "no dialog in front for: " + line);
+                    else
+                        dialog.Choose(argument);
                     break;
                 case "tap":
                     FormsAppCompatActivity.Tap(argument);
@@ -197,10 +204,18 @@ namespace Android
                     activity.OnResume();
                     break;
                 case "start":
-                    Launch(_app.GetTypes().Single(t => t.Name == argument && typeof(Activity).IsAssignableFrom(t)));
+                    var started = _app.GetTypes().SingleOrDefault(t => t.Name == argument && typeof(Activity).IsAssignableFrom(t));
+                    if (started == null)
+                        Show("device", "unknown activity: " + argument);
+                    else
+                        Launch(started);
                     break;
                 case "preference":
-                    activity.FragmentManager.Fragments.OfType<Preferences.PreferenceFragment>().Single().FindPreference(argument).PerformClick();
+                    var preference = activity.FragmentManager.Fragments.OfType<Preferences.PreferenceFragment>().SingleOrDefault()?.FindPreference(argument);
+                    if (preference == null)
+                        Show("device", "no preference in front for: " + line);
+                    else
+                        preference.PerformClick();
                     break;
                 default:
                     Show("device", "unknown event: " + line);
