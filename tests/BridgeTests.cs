@@ -40,6 +40,16 @@ namespace DALRITRO.App2.Tests
         }
 
         [Fact]
+        public void PageLoaded_ReadsTheCookiesInAnyOrder_WithOrWithoutValues()
+        {
+            var output = _launcher.Start(SetTempAccount, "cookie .SCFORMSAUTH=abc", "cookie flag", "cookie X-MachineName=d2ViMDE=",
+                "page finished", GetAccount);
+
+            Assert.Contains("NativeFuncs[0]({\"hasValue\":true,\"userName\":\"bo\",\"password\":\"x\"", output);
+            Assert.Contains("| Server: d2ViMDE= |", _launcher.Start());
+        }
+
+        [Fact]
         public void PageLoaded_WithoutAuthCookie_LeavesTheTempAccountUnsaved()
         {
             var output = _launcher.Start(SetTempAccount, "cookie ASP.NET_SessionId=s1", "page finished", GetAccount);
@@ -65,6 +75,15 @@ namespace DALRITRO.App2.Tests
 
             Assert.Contains("[alert] Ett fel inträffade | Det går inte skapa konto just nu, prova igen senare. | OK!", output);
             Assert.Contains(NoAccount, output);
+        }
+
+        [Fact]
+        public void SetAccount_ThatCantBeStored_ShowsAnAlert()
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(_launcher.DataFolder, "accounts.json"));
+            var output = _launcher.Start(SetAnna);
+
+            Assert.Contains("[alert] Ett fel inträffade | Det går inte skapa konto just nu, prova igen senare.", output);
         }
 
         [Fact]

@@ -27,10 +27,13 @@ namespace DALRITRO.App2.Tests
         [Fact]
         public void FileInput_Cancelled_AsksForCameraPermissionUntilGranted()
         {
-            var output = _launcher.Start("file", "choose 0", "result cancel", "grant android.permission.CAMERA", "file", "choose 0", "result cancel");
+            var output = _launcher.Start("file", "choose 0", "result cancel", "grant android.permission.CAMERA", "file", "choose 0", "result cancel",
+                "file", "choose 2", "file", "back");
 
             Assert.Contains("[snackbar] Kamera behörigheter inte tillgängliga [Tillåt]\n[webview] file chooser got null", output);
             Assert.Contains("[snackbar] Avbruten\n[webview] file chooser got null", output);
+            Assert.Contains("2: Avbryt\n[webview] file chooser got null", output);
+            Assert.Contains("2: Avbryt\n[dialog] cancelled\n[webview] file chooser got null", output);
         }
 
         [Fact]
@@ -59,6 +62,15 @@ namespace DALRITRO.App2.Tests
 
             Assert.Contains("[download] enqueued report.pdf (application/pdf) from https://www.studentportal.example/files/report.pdf to Download/report.pdf; headers: cookie:  .SCFORMSAUTH=abc; User-Agent:", output);
             Assert.Contains("[download] enqueued report.pdf (application/pdf) from https://files.example.net/report.pdf to Download/report.pdf; headers: User-Agent:", output);
+        }
+
+        [Fact]
+        public void Download_ReadsTheAuthCookieInAnyOrder_WithOrWithoutValues()
+        {
+            var output = _launcher.Start("cookie .SCFORMSAUTH=YWJj=", "cookie flag", "grant android.permission.WRITE_EXTERNAL_STORAGE",
+                "download https://www.studentportal.example/files/report.pdf application/pdf");
+
+            Assert.Contains("headers: cookie:  .SCFORMSAUTH=YWJj=; User-Agent:", output);
         }
 
         [Fact]

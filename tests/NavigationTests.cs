@@ -16,6 +16,7 @@ namespace DALRITRO.App2.Tests
             var output = _launcher.Start("link https://player.vimeo.com/video/1");
 
             Assert.Contains("[webview] load https://player.vimeo.com/video/1 (Referer: " + AppUrl + ")", output);
+            Assert.DoesNotContain("[webview] load https://player.vimeo.com/video/1\n", output);
             Assert.DoesNotContain("[intent]", output);
         }
 

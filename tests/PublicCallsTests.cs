@@ -54,6 +54,7 @@ namespace DALRITRO.App2.Tests
             Assert.Equal("text/plain", response.MimeType);
             Assert.Equal("GET, POST, DELETE, PUT, OPTIONS", response.ResponseHeaders["Access-Control-Allow-Methods"]);
             Assert.Equal("true", response.ResponseHeaders["Access-Control-Allow-Credentials"]);
+            Assert.Equal("https", new Uri(response.ResponseHeaders["Access-Control-Allow-Origin"]).Scheme);
             Assert.Matches(@"^[A-Z][a-z]{2}, \d\d [A-Z][a-z]{2} \d{4} \d\d:\d\d:\d\d GMT$", response.ResponseHeaders["Date"]);
         }
 

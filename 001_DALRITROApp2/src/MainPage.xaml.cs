@@ -34,9 +34,16 @@ namespace DALRITRO.App2
 				{
 					if (Hybrid.IsAuthenticated)
 					{
-						// Save account info
-						AsyncHelpers.RunSync(() => SaveAccount(_tempAccountObject));
-                        _tempAccountObject = null;
+						// Save account info; kept for the next page load where saving fails
+						try
+						{
+							AsyncHelpers.RunSync(() => SaveAccount(_tempAccountObject));
+							_tempAccountObject = null;
+						}
+						catch (Exception e)
+						{
+							Console.WriteLine(e);
+						}
 					}
 				}
             };
@@ -216,6 +223,7 @@ namespace DALRITRO.App2
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
         }
 

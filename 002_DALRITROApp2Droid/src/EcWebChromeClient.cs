@@ -129,6 +129,7 @@ namespace DALRITRO.App2.Droid
                             }
                             catch
                             {
+                                _filePathCallback.OnReceiveValue(null);
                             }
                         }
                     }
@@ -152,10 +153,13 @@ namespace DALRITRO.App2.Droid
                             catch{ /* no-op */}
                         }
                     }
-                    
+                    else // Cancel.
+                    {
+                        _filePathCallback.OnReceiveValue(null);
+                    }
                 });
                 
-                dialog.Show();
+                dialog.Show().CancelEvent += (sender, args) => _filePathCallback.OnReceiveValue(null);
             }
 
             return true;

@@ -37,7 +37,7 @@ namespace DALRITRO.App2.Droid
             view.LoadUrl(url, headers);
        
             _isRedirecting = true;
-            return false;
+            return true;
         }
 
         public override bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request)
@@ -49,11 +49,12 @@ namespace DALRITRO.App2.Droid
               webHybrid.Element.FireNavigatingEvent(this, eventArgs);
               if (eventArgs.Cancel) return true;
             }
+            if (!request.IsForMainFrame) return false;
 
             var headers = new Dictionary<string, string> {{"Referer", view.Url}};
             view.LoadUrl(request.Url.ToString(), headers);            
             _isRedirecting = true;
-            return false;
+            return true;
         }
 
         public override void OnPageStarted(WebView view, string url, Bitmap favicon)

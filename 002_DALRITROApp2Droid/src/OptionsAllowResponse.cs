@@ -8,7 +8,7 @@ namespace DALRITRO.App2.Droid
 {
     public class OptionsAllowResponse
     {
-        private static readonly SimpleDateFormat Formatter = new SimpleDateFormat("E, dd MMM yyyy kk:mm:ss", Locale.Us);
+        private static readonly SimpleDateFormat Formatter = new SimpleDateFormat("E, dd MMM yyyy HH:mm:ss", Locale.Us) { TimeZone = Android.Icu.Util.TimeZone.GetTimeZone("GMT") };
 
         public static WebResourceResponse Build()
         {
@@ -27,7 +27,7 @@ namespace DALRITRO.App2.Droid
                     "Date", strDate + " GMT"
                 },
                 {
-                    "Access-Control-Allow-Origin", "www.dorsato.se"
+                    "Access-Control-Allow-Origin", "https://www.dorsato.se"
                 },
                 {
                     "Access-Control-Allow-Methods", "GET, POST, DELETE, PUT, OPTIONS"

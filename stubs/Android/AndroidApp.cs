@@ -136,8 +136,12 @@ namespace Android.App
 
     public class AlertDialog : Java.Lang.Object
     {
+        public event EventHandler CancelEvent;
+
         public class Builder : Java.Lang.Object
         {
+            bool _cancelable = true;
+            AlertDialog _dialog;
             string _title;
             string _message;
             IEnumerable<string> _items = new string[0];
@@ -193,14 +197,31 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetCancelable(bool cancelable) => this;
+            public Builder SetCancelable(bool cancelable)
+            {
+                _cancelable = cancelable;
+                return this;
+            }
 
-            public void Show()
+            public AlertDialog Show()
             {
                 var items = _items.Select((item, i) => i + ": " + item);
                 var buttons = new[] { ("yes", _positive.Text), ("no", _negative.Text) }.Where(b => b.Item2 != null).Select(b => b.Item1 + ": " + b.Item2);
                 Handset.Show("dialog", string.Join(" | ", new[] { _title, _message }.Concat(items).Concat(buttons).Where(s => s != null)));
                 Handset.Dialog = this;
+                return _dialog = new AlertDialog();
+            }
+
+            /// <summary>
+            /// The back key: a cancelable dialog closes and says so; any other stays on screen.
+            /// </summary>
+            internal bool Cancel()
+            {
+                if (!_cancelable)
+                    return false;
+                Handset.Show("dialog", "cancelled");
+                _dialog.CancelEvent?.Invoke(_dialog, EventArgs.Empty);
+                return true;
             }
 
             /// <summary>

@@ -129,6 +129,8 @@ namespace Android.Webkit
     public interface IWebResourceRequest
     {
         Uri Url { get; }
+
+        bool IsForMainFrame { get; }
     }
 
     class WebResourceRequest : IWebResourceRequest
@@ -139,6 +141,11 @@ namespace Android.Webkit
         }
 
         public Uri Url { get; }
+
+        /// <summary>
+        /// The stand-in's page has no frames.
+        /// </summary>
+        public bool IsForMainFrame => true;
     }
 
     public class WebResourceError : Java.Lang.Object

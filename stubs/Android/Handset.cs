@@ -195,7 +195,10 @@ namespace Android
                     FormsAppCompatActivity.Tap(argument);
                     break;
                 case "back":
-                    activity.OnBackPressed();
+                    if (Dialog == null)
+                        activity.OnBackPressed();
+                    else if (Dialog.Cancel())
+                        Dialog = null;
                     break;
                 case "pause":
                     activity.OnPause();

@@ -108,7 +108,7 @@ namespace Java.Interop
 namespace Android.Icu.Text
 {
     /// <summary>
-    /// Formats with a Java date pattern (E, d, M, y, H, k, m, s) in the device's time zone, UTC.
+    /// Formats with a Java date pattern (E, d, M, y, H, k, m, s) in the device's time zone, UTC, or the one set.
     /// </summary>
     public class SimpleDateFormat : Java.Lang.Object
     {
@@ -121,9 +121,11 @@ namespace Android.Icu.Text
             _culture = locale.Culture;
         }
 
+        public Android.Icu.Util.TimeZone TimeZone { get; set; } = Android.Icu.Util.TimeZone.GetTimeZone("UTC");
+
         public string Format(Java.Util.Date date)
         {
-            var value = date.Value;
+            var value = TimeZoneInfo.ConvertTimeFromUtc(date.Value, TimeZone.Zone);
             return Regex.Replace(_pattern, "([A-Za-z])\\1*", m =>
             {
                 var n = m.Length;
@@ -141,6 +143,16 @@ namespace Android.Icu.Text
                 }
             });
         }
+    }
+}
+
+namespace Android.Icu.Util
+{
+    public class TimeZone : Java.Lang.Object
+    {
+        internal TimeZoneInfo Zone;
+
+        public static TimeZone GetTimeZone(string id) => new TimeZone { Zone = TimeZoneInfo.FindSystemTimeZoneById(id) };
     }
 }
 

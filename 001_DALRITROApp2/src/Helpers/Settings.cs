@@ -72,6 +72,11 @@ namespace DALRITRO.App2.Helpers
 
         static readonly string AppSecretDefault = "";
 
+        /// <summary>
+        /// The key AppSecret is encrypted with, made at random on its first use, so each install has its own.
+        /// </summary>
+        const string AppSecretPasswordKey = "app_secret_password_key";
+
         static readonly string _ServerName = "server_name";
 
         /// <summary>
@@ -170,6 +175,12 @@ namespace DALRITRO.App2.Helpers
         {
             get { return AppSettings.GetValueOrDefault(AppSecretKey, AppSecretDefault); }
             set { AppSettings.AddOrUpdateValue(AppSecretKey, value); }
+        }
+
+        public static string AppSecretPassword
+        {
+            get { return AppSettings.GetValueOrDefault(AppSecretPasswordKey, null); }
+            set { AppSettings.AddOrUpdateValue(AppSecretPasswordKey, value); }
         }
 
         public static string ServerName

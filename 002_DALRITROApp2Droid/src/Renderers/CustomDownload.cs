@@ -40,13 +40,13 @@ namespace DALRITRO.App2.Droid.Renderers
             var dict = new Dictionary<string, string>();
             if (!string.IsNullOrWhiteSpace(cookies))
             {
-                dict = cookies.Split(';').ToDictionary(x => x.Split('=')[0], x => x.Split('=')[1]);
+                dict = cookies.Split(';').Select(x => x.Split(new[] { '=' }, 2)).GroupBy(x => x[0].Trim()).ToDictionary(x => x.Key, x => x.First().ElementAtOrDefault(1) ?? "");
             }
 
             string myNewValue = "";
-            if (dict.ContainsKey(" .SCFORMSAUTH")) 
+            if (dict.ContainsKey(".SCFORMSAUTH")) 
             {
-                myNewValue = dict[" .SCFORMSAUTH"].ToString();
+                myNewValue = dict[".SCFORMSAUTH"].ToString();
             }
 
             if (IsAppUrl(downloadUri))
@@ -71,7 +71,7 @@ namespace DALRITRO.App2.Droid.Renderers
                 }
                 catch
                 {
-
+                    Snackbar.Make(view, "Nedladdningen misslyckades", Snackbar.LengthLong).Show();
                 }
             }
             else

@@ -47,7 +47,9 @@ namespace DALRITRO.App2.Droid.Renderers
 
             if (Control == null)
             {
+#if DEBUG
                 Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
 
                 var webView = new Android.Webkit.WebView(_context) { Id = 2131230806 };
                 webView.ClearCache(true);
@@ -107,13 +109,13 @@ namespace DALRITRO.App2.Droid.Renderers
             var cookies = CookieManager.Instance.GetCookie(Settings.AppUrl);
             if (!string.IsNullOrWhiteSpace(cookies))
             {
-                var dict = cookies.Split(';').ToDictionary(x => x.Split('=')[0], x => x.Split('=')[1]);
-                if (dict.TryGetValue(" X-MachineName", out var value))
+                var dict = cookies.Split(';').Select(x => x.Split(new[] { '=' }, 2)).GroupBy(x => x[0].Trim()).ToDictionary(x => x.Key, x => x.First().ElementAtOrDefault(1) ?? "");
+                if (dict.TryGetValue("X-MachineName", out var value))
                 {
                     Settings.ServerName = $"Server: {value}";
                 }
 
-                Element.IsAuthenticated = dict.ContainsKey(" .SCFORMSAUTH");
+                Element.IsAuthenticated = dict.ContainsKey(".SCFORMSAUTH");
             }
 
             var script = NativeFunction;

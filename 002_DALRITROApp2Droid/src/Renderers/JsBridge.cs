@@ -20,7 +20,7 @@ namespace DALRITRO.App2.Droid.Renderers
             HybridWebViewRenderer hybridRenderer;
             if (_hybridWebViewRenderer != null && _hybridWebViewRenderer.TryGetTarget(out hybridRenderer))
             {
-                hybridRenderer.Element.MessageReceived(message);
+                hybridRenderer.Element?.MessageReceived(message);
             }
         }
     }

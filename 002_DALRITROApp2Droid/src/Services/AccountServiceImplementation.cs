@@ -1,3 +1,5 @@
+using System;
+using System.Security.Cryptography;
 using Xamarin.Forms;
 using DALRITRO.App2.Droid.Services;
 using DALRITRO.App2.Services;
@@ -14,7 +16,7 @@ namespace DALRITRO.App2.Droid.Services
 		{
 			ContractResolver = new CamelCasePropertyNamesContractResolver()
 		};
-		const string Password = "ENCRYPTION_KEY_PLACEHOLDER";
+		static string Password => Settings.AppSecretPassword ?? (Settings.AppSecretPassword = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)));
 
 		public void SetAccount(string userName, string password)
         {
