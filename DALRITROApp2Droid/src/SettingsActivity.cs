@@ -40,7 +40,7 @@ namespace DALRITRO.App2.Droid
             {
                 Item[] items =
                 {
-                    new Item("Kopiera till urklipp", 2131165285)
+                    new Item("Kopiera till urklipp", Resource.Drawable.ic_content_copy)
                 };
                 using (var alert = new AlertDialog.Builder(Context))
                 {
@@ -50,7 +50,7 @@ namespace DALRITRO.App2.Droid
                         var clip = ClipData.NewPlainText($"app_id", Settings.AppId);
                         clipboard.PrimaryClip = clip;
                     });
-                    alert.SetTitle(2131492903);
+                    alert.SetTitle(Resource.String.app_id_title);
                     alert.Show();
                 }
             };

@@ -51,7 +51,7 @@ namespace DALRITRO.App2.Droid.Renderers
                 Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
 #endif
 
-                var webView = new Android.Webkit.WebView(_context) { Id = 2131230806 };
+                var webView = new Android.Webkit.WebView(_context) { Id = Resource.Id.webView };
                 webView.ClearCache(true);
                 webView.Settings.JavaScriptEnabled = true;
                 webView.Settings.AllowFileAccessFromFileURLs = true;
