@@ -91,9 +91,8 @@ namespace DALRITRO.App2
                     args.Cancel = true;
                 }
 
-                var urlStringTel = args.Url.ToString();
                 //This is to enable tel protocol for calling from site. Actionable when the site is in full screen, and statusbar is hidden.
-                if (urlStringTel.ToLower().StartsWith("tel:") || urlStringTel.ToLower().StartsWith("sms:") || urlStringTel.ToLower().StartsWith("smsto:") || urlStringTel.ToLower().StartsWith("mmsto:") || urlStringTel.ToLower().StartsWith("mms:"))
+                if (urlString.ToLower().StartsWith("tel:") || urlString.ToLower().StartsWith("sms:") || urlString.ToLower().StartsWith("smsto:") || urlString.ToLower().StartsWith("mmsto:") || urlString.ToLower().StartsWith("mms:"))
                 {
                     Device.OpenUri(args.Url);
                     args.Cancel = true;

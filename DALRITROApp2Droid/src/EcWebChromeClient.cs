@@ -45,7 +45,7 @@ namespace DALRITRO.App2.Droid
 
         protected override void Dispose(bool disposing)
         {
-            var directory = new Java.IO.File(((Context) _currentActivity).FilesDir, _tempImagePath);
+            var directory = new Java.IO.File(_currentActivity.FilesDir, _tempImagePath);
             if (directory.Exists())
             {
                 var tempImage = new Java.IO.File(directory, _tempImageFileName);
@@ -96,7 +96,7 @@ namespace DALRITRO.App2.Droid
                     {
                         //Setup temp capture dir.
                         var directory = new Java.IO.File(
-                            ((Context) _currentActivity).FilesDir,
+                            _currentActivity.FilesDir,
                             _tempImagePath);
                         if (!directory.Exists())
                         {
@@ -105,7 +105,7 @@ namespace DALRITRO.App2.Droid
                         
                         var newPicture = new Java.IO.File(directory, _tempImageFileName);
                         var uri = FileProvider.GetUriForFile(
-                            (Context) _currentActivity, 
+                            _currentActivity,
                             CaptureImageFileProvider,
                             newPicture);
 
@@ -115,7 +115,7 @@ namespace DALRITRO.App2.Droid
 
                         intent.ClipData = ClipData.NewUri(_currentActivity.ContentResolver, FileProviderAuthority, uri);
 
-                        if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.Camera) == Permission.Granted)
+                        if (_currentActivity.CheckSelfPermission(Manifest.Permission.Camera) == Permission.Granted)
                         {
                             _currentActivity.StartActivityForResult(intent, CameraCaptureRequestCode);
                         }
@@ -138,7 +138,7 @@ namespace DALRITRO.App2.Droid
                         var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.ExternalContentUri);
                         intent.SetType("image/*");
 
-                        if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == Permission.Granted)
+                        if (_currentActivity.CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == Permission.Granted)
                         {
                             _currentActivity.StartActivityForResult(
                                 Intent.CreateChooser(intent, "Välj bild"), ChooseFileRequestCode);
@@ -186,7 +186,7 @@ namespace DALRITRO.App2.Droid
                 }
                 else
                 {
-                    if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == Permission.Granted)
+                    if (_currentActivity.CheckSelfPermission(Manifest.Permission.ReadExternalStorage) == Permission.Granted)
                     {
                         CreateAlert("Avbruten");
                     }
@@ -200,7 +200,7 @@ namespace DALRITRO.App2.Droid
             {
                 if (resultCode == Result.Ok)
                 {
-                    var directory = new Java.IO.File(((Context) _currentActivity).FilesDir, _tempImagePath);
+                    var directory = new Java.IO.File(_currentActivity.FilesDir, _tempImagePath);
                     if (!directory.Exists())
                     {
                         directory.Mkdirs();
@@ -209,7 +209,7 @@ namespace DALRITRO.App2.Droid
                     var make = new Java.IO.File(directory, _tempImageFileName);
 
                     var path = FileProvider.GetUriForFile(
-                        (Context)_currentActivity,
+                        _currentActivity,
                         CaptureImageFileProvider, make);
 
                     if (make.Exists())
@@ -220,7 +220,7 @@ namespace DALRITRO.App2.Droid
                 }
                 else
                 {
-                    if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.Camera) == Permission.Granted)
+                    if (_currentActivity.CheckSelfPermission(Manifest.Permission.Camera) == Permission.Granted)
                     {
                         CreateAlert("Avbruten");
                     }
@@ -260,9 +260,8 @@ namespace DALRITRO.App2.Droid
             }
 
 
-            if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.AccessFineLocation) != Permission.Granted)
+            if (_currentActivity.CheckSelfPermission(Manifest.Permission.AccessFineLocation) != Permission.Granted)
             {
-                View rootLayout = _currentActivity.FindViewById(Android.Resource.Id.Content);
                 // Permission is not granted
                 String[] perms = { Manifest.Permission.AccessFineLocation };
 
@@ -290,13 +289,13 @@ namespace DALRITRO.App2.Droid
                 {
                     case "camera":
 
-                        if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.Camera) != Permission.Granted)
+                        if (_currentActivity.CheckSelfPermission(Manifest.Permission.Camera) != Permission.Granted)
                         {
                             _currentActivity.RequestPermissions(new String[] { Manifest.Permission.Camera }, (int)Permission.Granted);
                         }
                         break;
                     case "externalRead":
-                        if (((Context)_currentActivity).CheckSelfPermission(Manifest.Permission.ReadExternalStorage) != Permission.Granted)
+                        if (_currentActivity.CheckSelfPermission(Manifest.Permission.ReadExternalStorage) != Permission.Granted)
                         {
                             _currentActivity.RequestPermissions(new String[] { Manifest.Permission.ReadExternalStorage }, (int)Permission.Granted);
                         }

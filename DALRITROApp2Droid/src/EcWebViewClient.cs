@@ -45,7 +45,7 @@ namespace DALRITRO.App2.Droid
             HybridWebViewRenderer webHybrid;
             if (WebHybrid != null && WebHybrid.TryGetTarget(out webHybrid))
             {
-              var eventArgs = new NavigatingEventArgs(new Uri((request.Url.ToString())));
+              var eventArgs = new NavigatingEventArgs(new Uri(request.Url.ToString()));
               webHybrid.Element.FireNavigatingEvent(this, eventArgs);
               if (eventArgs.Cancel) return true;
             }

@@ -86,8 +86,7 @@ namespace DALRITRO.App2.Droid
         public string SavedAccount(string nothing)
         {
             var user = TinyAccountManager.Abstraction.AccountManager.Current.Get("Elevcentralen").Result;
-            var toast = "Coconut" + "";
-            Android.Widget.Toast.MakeText(Android.App.Application.Context, toast, Android.Widget.ToastLength.Long).Show();
+            Android.Widget.Toast.MakeText(Android.App.Application.Context, "Coconut", Android.Widget.ToastLength.Long).Show();
             return nothing;
         }
 
@@ -99,13 +98,13 @@ namespace DALRITRO.App2.Droid
             {
                 if (WebView != null)
                 {
-                    WebView?.LoadUrl("javascript: NavigateBack()");
+                    WebView.LoadUrl("javascript: NavigateBack()");
                 }
                        
             }
 
             var handler = new Handler();
-            handler.PostDelayed((Run), 300);
+            handler.PostDelayed(Run, 300);
         }
 
         protected override void OnResume()

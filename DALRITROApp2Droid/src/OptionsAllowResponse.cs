@@ -12,8 +12,7 @@ namespace DALRITRO.App2.Droid
 
         public static WebResourceResponse Build()
         {
-            var tmpDate = new Java.Util.Date();
-            var strDate = Formatter.Format(tmpDate);
+            var strDate = Formatter.Format(new Java.Util.Date());
 
             Dictionary<string, string> headers = new Dictionary<string, string>()
             {

@@ -47,7 +47,7 @@ namespace DALRITRO.App2.Droid
                     alert.SetAdapter(new DialogWithIconsListAdapter(Context, Android.Resource.Layout.SelectDialogItem, Android.Resource.Id.Text1, items), (sender, dialogClickEventArg) =>
                     {
                         var clipboard = (ClipboardManager)Context.GetSystemService(Context.ClipboardService);
-                        var clip = ClipData.NewPlainText($"app_id", Settings.AppId);
+                        var clip = ClipData.NewPlainText("app_id", Settings.AppId);
                         clipboard.PrimaryClip = clip;
                     });
                     alert.SetTitle(Resource.String.app_id_title);

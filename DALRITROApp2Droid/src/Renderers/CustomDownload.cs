@@ -46,7 +46,7 @@ namespace DALRITRO.App2.Droid.Renderers
             string myNewValue = "";
             if (dict.ContainsKey(".SCFORMSAUTH")) 
             {
-                myNewValue = dict[".SCFORMSAUTH"].ToString();
+                myNewValue = dict[".SCFORMSAUTH"];
             }
 
             if (IsAppUrl(downloadUri))

@@ -118,11 +118,8 @@ namespace DALRITRO.App2.Droid.Renderers
                 Element.IsAuthenticated = dict.ContainsKey(".SCFORMSAUTH");
             }
 
-            var script = NativeFunction;
-            InjectJs(script);
-
-            script = GetFuncScript();
-            InjectJs(script);
+            InjectJs(NativeFunction);
+            InjectJs(GetFuncScript());
 
             Element.OnLoadFinished(this, EventArgs.Empty);
         }

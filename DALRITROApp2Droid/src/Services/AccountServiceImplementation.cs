@@ -32,7 +32,7 @@ namespace DALRITRO.App2.Droid.Services
         public AccountObject GetAccount()
         {
 	        var secret = Settings.AppSecret;
-	        return string.IsNullOrWhiteSpace(secret) ? null : (AccountObject) JsonConvert.DeserializeObject(Crypto.Decrypt(secret, Password), typeof(AccountObject), _settings);
+	        return string.IsNullOrWhiteSpace(secret) ? null : JsonConvert.DeserializeObject<AccountObject>(Crypto.Decrypt(secret, Password), _settings);
         }
     }
 }
