@@ -64,13 +64,13 @@ namespace DALRITRO.App2.Droid
                 Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
             }
 
-            Window.SetStatusBarColor(Color.Argb(255,0,0,0));
+            Window.SetStatusBarColor(Color.Black);
 
             var context = ApplicationContext;
             Settings.AppVersion = context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
             AccountManager.Initialize();
 
-            if ((int)Build.VERSION.SdkInt >= 23) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M) {
                 RequestPermissions();
             }
 

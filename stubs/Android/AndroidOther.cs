@@ -111,8 +111,7 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color();
 
-        public static Color Argb(int alpha, int red, int green, int blue) =>
-            new Color { A = (byte)alpha, R = (byte)red, G = (byte)green, B = (byte)blue };
+        public static Color Black => new Color { A = 255 };
 
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }

@@ -76,7 +76,7 @@ namespace DALRITRO.App2.Droid.Renderers
             }
             else
             {
-                Snackbar.Make(view, "Behörigheter för nedladdning nekade", 0).Show();
+                Snackbar.Make(view, "Behörigheter för nedladdning nekade", Snackbar.LengthLong).Show();
             }
         }
 
