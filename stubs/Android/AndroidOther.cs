@@ -121,14 +121,6 @@ namespace Android.Graphics
     }
 }
 
-namespace Android.Graphics.Drawables
-{
-    // The app names this namespace in a using only; a type makes it exist.
-    class Namespace
-    {
-    }
-}
-
 namespace Android.Net
 {
     public class Uri : Java.Lang.Object

@@ -155,18 +155,3 @@ namespace Android.Icu.Util
         public static TimeZone GetTimeZone(string id) => new TimeZone { Zone = TimeZoneInfo.FindSystemTimeZoneById(id) };
     }
 }
-
-// The app names these namespaces in usings only; a type makes each exist.
-namespace Java.Text
-{
-    class Namespace
-    {
-    }
-}
-
-namespace Java.Security.Acl
-{
-    class Namespace
-    {
-    }
-}

@@ -4,7 +4,6 @@ using Android.Net;
 using Android.OS;
 using Android.Support.Design.Widget;
 using Android.Webkit;
-using Java.Security.Acl;
 using Plugin.CurrentActivity;
 using DALRITRO.App2.Helpers;
 using System.Collections.Generic;

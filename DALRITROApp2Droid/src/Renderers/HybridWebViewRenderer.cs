@@ -11,7 +11,6 @@ using Android.Support.Design.Widget;
 using Newtonsoft.Json;
 using DALRITRO.App2.Services;
 using DALRITRO.App2.Droid.Renderers;
-using Java.Text;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using DALRITRO.App2.Helpers;
 using DALRITRO.App2.Views;

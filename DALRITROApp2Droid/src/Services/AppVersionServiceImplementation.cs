@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Locations;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android;
 using Android.Util;
 using Android.Net;
