@@ -27,8 +27,8 @@ namespace DALRITRO.App2
 
             Hybrid.LoadFinished += async (sender, args) => {
 				Hybrid.Opacity = 1;
-				StackLayout1.IsVisible = false;
-				ActivityIndicator1.IsRunning = false;
+				LoadingLayout.IsVisible = false;
+				LoadingIndicator.IsRunning = false;
 
 				if (_tempAccountObject != null)
 				{

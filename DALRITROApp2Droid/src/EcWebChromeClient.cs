@@ -24,7 +24,7 @@ namespace DALRITRO.App2.Droid
         private readonly string _tempImagePath = "str_ec";
         private readonly string _tempImageFileName = "temp_image.jpg";
 
-        private const string FileProviderAuthority = "com.android.browser-classic.file";
+        private const string CaptureImageClipLabel = "com.android.browser-classic.file";
         private const string CaptureImageFileProvider = "se.dramenix.Dorsato.android.fileprovider";
 
         public EcWebChromeClient()
@@ -113,7 +113,7 @@ namespace DALRITRO.App2.Droid
                         intent.SetFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
                         intent.PutExtra(MediaStore.ExtraOutput, uri);
 
-                        intent.ClipData = ClipData.NewUri(_currentActivity.ContentResolver, FileProviderAuthority, uri);
+                        intent.ClipData = ClipData.NewUri(_currentActivity.ContentResolver, CaptureImageClipLabel, uri);
 
                         if (_currentActivity.CheckSelfPermission(Manifest.Permission.Camera) == Permission.Granted)
                         {
@@ -206,13 +206,13 @@ namespace DALRITRO.App2.Droid
                         directory.Mkdirs();
                     }
 
-                    var make = new Java.IO.File(directory, _tempImageFileName);
+                    var tempImage = new Java.IO.File(directory, _tempImageFileName);
 
                     var path = FileProvider.GetUriForFile(
                         _currentActivity,
-                        CaptureImageFileProvider, make);
+                        CaptureImageFileProvider, tempImage);
 
-                    if (make.Exists())
+                    if (tempImage.Exists())
                     {
                         result = new[] { path };
                     }
@@ -241,8 +241,8 @@ namespace DALRITRO.App2.Droid
             var activity = CrossCurrentActivity.Current.Activity;
             var locationManager = (LocationManager)activity.GetSystemService(Context.LocationService);
 
-            var gpsenabled = locationManager.IsProviderEnabled(LocationManager.GpsProvider);
-            if (!gpsenabled)
+            var gpsEnabled = locationManager.IsProviderEnabled(LocationManager.GpsProvider);
+            if (!gpsEnabled)
             {
                 var alert = new Android.App.AlertDialog.Builder(activity);
                 alert.SetTitle("Platsinfo inaktiverad!");

@@ -77,7 +77,7 @@ namespace DALRITRO.App2.Helpers
         /// </summary>
         const string AppSecretPasswordKey = "app_secret_password_key";
 
-        static readonly string _ServerName = "server_name";
+        static readonly string ServerNameKey = "server_name";
 
         /// <summary>
         /// A single space, so an unset server name reads as non-empty.
@@ -185,8 +185,8 @@ namespace DALRITRO.App2.Helpers
 
         public static string ServerName
         {
-            get { return AppSettings.GetValueOrDefault(_ServerName, ServerNameDefault); }
-            set { AppSettings.AddOrUpdateValue(_ServerName, value); }
+            get { return AppSettings.GetValueOrDefault(ServerNameKey, ServerNameDefault); }
+            set { AppSettings.AddOrUpdateValue(ServerNameKey, value); }
         }
     }
 }

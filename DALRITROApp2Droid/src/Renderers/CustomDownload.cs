@@ -42,15 +42,15 @@ namespace DALRITRO.App2.Droid.Renderers
                 dict = cookies.Split(';').Select(x => x.Split(new[] { '=' }, 2)).GroupBy(x => x[0].Trim()).ToDictionary(x => x.Key, x => x.First().ElementAtOrDefault(1) ?? "");
             }
 
-            string myNewValue = "";
+            string authCookieValue = "";
             if (dict.ContainsKey(".SCFORMSAUTH")) 
             {
-                myNewValue = dict[".SCFORMSAUTH"];
+                authCookieValue = dict[".SCFORMSAUTH"];
             }
 
             if (IsAppUrl(downloadUri))
             {
-                request.AddRequestHeader ("cookie", " .SCFORMSAUTH=" + myNewValue ); 
+                request.AddRequestHeader ("cookie", " .SCFORMSAUTH=" + authCookieValue ); 
             }
             request.AddRequestHeader("User-Agent", userAgent);
 
