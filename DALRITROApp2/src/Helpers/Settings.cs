@@ -20,7 +20,7 @@ namespace DALRITRO.App2.Helpers
         static readonly string SettingsDefault = string.Empty;
 
         /// <summary>
-        /// Application página
+        /// Address of the web app the app shows.
         /// </summary>
         const string AppUrlKey = "app_url_key";
 
@@ -91,7 +91,7 @@ namespace DALRITRO.App2.Helpers
         static Settings()
         {
             // A missing or empty id is replaced, and any other stored value is kept across runs.
-            if (AppSettings.GetValueOrDefault(AppIdKey, null) == null || string.IsNullOrEmpty(AppSettings.GetValueOrDefault(AppIdKey, null)))
+            if (string.IsNullOrEmpty(AppSettings.GetValueOrDefault(AppIdKey, null)))
             {
                 var newValue = Guid.NewGuid();
                 Console.WriteLine("Create new appId: {0}", newValue);

@@ -57,8 +57,7 @@ namespace DALRITRO.App2.Droid.Helpers
             // adapter shows, or this throws.
             tv.SetCompoundDrawablesRelativeWithIntrinsicBounds(Items[position].Icon, 0, 0, 0);
 
-            // Converts 5 dp to pixels, rounding to nearest; at density 2.75 this gives (int)(13.75
-            // + 0.5) = 14 px.
+            // Converts 5 dp to pixels, rounding to nearest.
             int dp5 = (int)(5 * Android.Content.Res.Resources.System.DisplayMetrics.Density + 0.5f);
             tv.CompoundDrawablePadding = dp5;
 
